@@ -1,0 +1,7 @@
+namespace IXVEVO.TouchpointAnalyticsClient.Commons.Enums
+{
+    public enum ProviderDataQueryType
+    {
+        SleepDiagnosticsEvents
+    }
+}

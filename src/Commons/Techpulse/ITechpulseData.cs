@@ -1,0 +1,9 @@
+namespace IXVEVO.TouchpointAnalyticsClient.Commons.Techpulse
+{
+    /// <summary>
+    /// Marks a class that reads the device's enrolment data through TechpulseDataExtension.
+    /// </summary>
+    public interface ITechpulseData
+    {
+    }
+}
