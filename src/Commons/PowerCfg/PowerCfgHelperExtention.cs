@@ -33,9 +33,9 @@ namespace IXVEVO.TouchpointAnalyticsClient.Commons.PowerCfg
                 };
                 using (var process = Process.Start(startInfo))
                 {
-                    log?.Debug(process.StandardOutput.ReadToEnd().Trim());
+                    var output = process.StandardOutput.ReadToEnd().Trim();
                     process.WaitForExit();
-                    log?.Debug("cmd " + args + " exited with code " + process.ExitCode);
+                    log?.Debug("cmd " + args + " exited with code " + process.ExitCode + ". Output :: " + output);
                     return process.ExitCode == 0;
                 }
             }
