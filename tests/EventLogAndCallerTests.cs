@@ -12,19 +12,21 @@ namespace IXVEVO.TouchpointAnalyticsClient.Tests
         [Fact]
         public void SleepIntervalGetsTheWakeSourceLoggedWithinTenMinutesOfItsEnd()
         {
-            WriteReport(Session(Start, "PT6H", 3, SleepIntervals(
+            WriteReport(Session(Start, "PT8H", 3, SleepIntervals(
                 SleepInterval(Start, "PT1H", "S3"),
                 SleepInterval(Start.AddHours(2), "PT30M", "S3"),
-                SleepInterval(Start.AddHours(4), "PT1H", "S3"))));
+                SleepInterval(Start.AddHours(4), "PT1H", "S3"),
+                SleepInterval(Start.AddHours(6), "PT1H", "S3"))));
             WriteWakeEvents(
                 (Start.AddMinutes(45), "1", "too early"),
                 (Start.AddMinutes(69), "5", "Power Button"),
                 (Start.AddMinutes(145), "3", ""),
-                (Start.AddMinutes(311), "7", "too late"));
+                (Start.AddMinutes(311), "7", "too late"),
+                (Start.AddMinutes(422), "4", "Lid"));
 
             var records = Collect();
 
-            Assert.Equal(new[] { "5#Power Button", "3", "-" }, records.Select(record => record.LastWakeArmed));
+            Assert.Equal(new[] { "5#Power Button", "3", "-", "4#Lid" }, records.Select(record => record.LastWakeArmed));
         }
 
         [Fact]

@@ -8,8 +8,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.Commons.Objects
 {
     /// <summary>
     /// The events of one channel that match a filter, read with wevtutil and walked forward, oldest
-    /// first. "DateTime" reads the time the event was logged; any other name reads the event's data
-    /// item of that name.
+    /// first, from the start again after Reset. "DateTime" reads the time the event was logged; any
+    /// other name reads the event's data item of that name.
     /// </summary>
     public class ProviderDataQuery
     {
@@ -38,6 +38,11 @@ namespace IXVEVO.TouchpointAnalyticsClient.Commons.Objects
                 _position++;
             }
             return _position < _events.Count;
+        }
+
+        public void Reset()
+        {
+            _position = -1;
         }
 
         public DateTime ReadDateTime(string name)

@@ -411,6 +411,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.SystemSleepDiagnostics
                         DateTime currentSessionEndTimeInEventLog;
                         var wakeUpSourceTypeVal = string.Empty;
                         var wakeUpSourceTextVal = string.Empty;
+                        providerDataQuery.Reset();
                         while (providerDataQuery.MoveNext())
                         {
                             try
@@ -562,7 +563,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.SystemSleepDiagnostics
                 var convertedPath = NativeHelperDevicePathMapExtension.FromDevicePath(filePath);
                 if (File.Exists(convertedPath))
                 {
-                    fileDescription = FileVersionInfo.GetVersionInfo(convertedPath).FileDescription;
+                    fileDescription = FileVersionInfo.GetVersionInfo(convertedPath).FileDescription ?? string.Empty;
                 }
             }
             catch (Exception ex)
