@@ -40,7 +40,6 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.SystemSleepDiagnostics
         public bool DisableLowCallerActivityPayload { get; set; }
         private List<EventFilterOption> _sleepStateDiagnosticsFilters { get; set; }
         private List<ProviderDataQuery> _lastWakeSourceProviderDataQuery { get; set; }
-        private IEnumerable<EventLogEntry> entryList;
 
         #endregion
 
@@ -155,7 +154,7 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.SystemSleepDiagnostics
                 // A missing key falls back to the same defaults as the constructor. If reading
                 // throws, the fields keep their earlier values.
                 NotPresentDurationMinValueInSec = TaConfigurationFile.Instance.ReadInt("providers.SystemSleepDiagnostics.NotPresentDurationMinValueInSec") ?? 1;
-                _log?.Debug("NotPresentDurationMinValueInSec = " + (long)NotPresentDurationMinValueInSec);
+                _log?.Debug("NotPresentDurationMinValueInSec = " + NotPresentDurationMinValueInSec);
 
                 DisableLowCallerActivityPayload = TaConfigurationFile.Instance.ReadBool("providers.SystemSleepDiagnostics.DisableLowCallerActivityPayload") ?? true;
                 _log?.Debug("DisableLowCallerActivityPayload = " + DisableLowCallerActivityPayload);
@@ -408,19 +407,16 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.SystemSleepDiagnostics
                     DateTime maxDateTimeForLastWakeUpSource = endTimeOfSession.AddMinutes(10);
                     foreach (ProviderDataQuery providerDataQuery in _lastWakeSourceProviderDataQuery)
                     {
-                        DateTime currentSessionEndTimeInEventLog;
-                        var wakeUpSourceTypeVal = string.Empty;
-                        var wakeUpSourceTextVal = string.Empty;
                         providerDataQuery.Reset();
                         while (providerDataQuery.MoveNext())
                         {
                             try
                             {
-                                currentSessionEndTimeInEventLog = providerDataQuery.ReadDateTime("DateTime");
+                                var currentSessionEndTimeInEventLog = providerDataQuery.ReadDateTime("DateTime");
                                 if (currentSessionEndTimeInEventLog <= maxDateTimeForLastWakeUpSource && currentSessionEndTimeInEventLog >= minDateTimeForLastWakeUpSource)
                                 {
-                                    wakeUpSourceTypeVal = providerDataQuery.ReadString("WakeSourceType");
-                                    wakeUpSourceTextVal = providerDataQuery.ReadString("WakeSourceText");
+                                    var wakeUpSourceTypeVal = providerDataQuery.ReadString("WakeSourceType");
+                                    var wakeUpSourceTextVal = providerDataQuery.ReadString("WakeSourceText");
                                     if (wakeUpSourceTypeVal.Length >= 1)
                                     {
                                         if (wakeUpSourceTextVal.Length >= 1)
@@ -428,11 +424,11 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.SystemSleepDiagnostics
                                             // A match from a later query overwrites a match from
                                             // an earlier one, so the last configured channel with
                                             // a match wins.
-                                            result = wakeUpSourceTypeVal.ToString() + "#" + wakeUpSourceTextVal.ToString();
+                                            result = wakeUpSourceTypeVal + "#" + wakeUpSourceTextVal;
                                         }
                                         else
                                         {
-                                            result = wakeUpSourceTypeVal.ToString();
+                                            result = wakeUpSourceTypeVal;
                                         }
                                     }
                                     // Scanning this query stops at the first event in the window,
