@@ -29,8 +29,8 @@ namespace IXVEVO.TouchpointAnalyticsClient.Providers.SystemSleepDiagnostics
             {
                 // A new extractor is made on each collection run. The provider itself serves as
                 // its event log.
-                var provider = new SleepDignosticsDataExtractor(LOG, this, AdditionalDataFolder);
-                var status = GetSystemSleepDiagnosticsData(provider, out List<SystemSleepDiagnosticsDataClass> dataclasses);
+                var extractor = new SleepDignosticsDataExtractor(LOG, this, AdditionalDataFolder);
+                var status = GetSystemSleepDiagnosticsData(extractor, out List<SystemSleepDiagnosticsDataClass> dataclasses);
                 // Guards against an extractor implementation that leaves the out list null.
                 dataclasses = dataclasses ?? new List<SystemSleepDiagnosticsDataClass>();
                 LOG.Info($"Total SleepDignosticsData instance count :: {dataclasses.Count}");
