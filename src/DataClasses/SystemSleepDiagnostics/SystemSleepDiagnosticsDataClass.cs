@@ -109,11 +109,11 @@ namespace IXVEVO.TouchpointAnalyticsClient.DataClasses.SystemSleepDiagnostics
 				// Nullable numbers compare HasValue as well as value, so an absent
 				// NotPresentDuration or Duration never equals 0.
 				return DateTime == obj.DateTime &&
-					   NotPresentDuration.GetValueOrDefault() == obj.NotPresentDuration.GetValueOrDefault() && NotPresentDuration.HasValue == obj.NotPresentDuration.HasValue &&
+					   NotPresentDuration == obj.NotPresentDuration &&
 					   SleepStateEntered == obj.SleepStateEntered &&
 					   SessionActivityLevel == obj.SessionActivityLevel &&
-					   StartTime.HasValue == obj.StartTime.HasValue && (!StartTime.HasValue || StartTime.GetValueOrDefault() == obj.StartTime.GetValueOrDefault()) &&
-					   Duration.GetValueOrDefault() == obj.Duration.GetValueOrDefault() && Duration.HasValue == obj.Duration.HasValue &&
+					   StartTime == obj.StartTime &&
+					   Duration == obj.Duration &&
 					   Type == obj.Type &&
 					   Caller == obj.Caller &&
 					   CallerActivityLevel == obj.CallerActivityLevel &&
